@@ -13,7 +13,7 @@ namespace CalmeRix
         /// </summary>
         static CheckUserControl()
         {
-            DefaultStyleKeyProperty.OverrideMetadata(typeof(CheckUserControl), new FrameworkPropertyMetadata(typeof(CheckButton)));
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(CheckUserControl), new FrameworkPropertyMetadata(typeof(CheckUserControl)));
             IsCheckedProperty = DependencyProperty.Register("IsOnChecked", typeof(bool), typeof(CheckUserControl), new UIPropertyMetadata((PropertyChangedCallback)null));
         }
 
