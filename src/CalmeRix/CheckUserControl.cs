@@ -6,7 +6,7 @@ namespace CalmeRix
 {
     public class CheckUserControl : UserControl
     {
-        public static readonly DependencyProperty IsCheckedProperty;
+        public static readonly DependencyProperty IsOnCheckedProperty;
 
         /// <summary>
         /// 静态构造函数设置其样式
@@ -14,17 +14,17 @@ namespace CalmeRix
         static CheckUserControl()
         {
             DefaultStyleKeyProperty.OverrideMetadata(typeof(CheckUserControl), new FrameworkPropertyMetadata(typeof(CheckUserControl)));
-            IsCheckedProperty = DependencyProperty.Register("IsOnChecked", typeof(bool), typeof(CheckUserControl), new UIPropertyMetadata((PropertyChangedCallback)null));
+            IsOnCheckedProperty = DependencyProperty.Register("IsOnChecked", typeof(bool), typeof(CheckUserControl), new UIPropertyMetadata(null));
         }
 
         /// <summary>
-        /// IsCheckedProperty
+        /// IsOnCheckedProperty
         /// </summary>
         [Description("IsOnChecked"), Category("Common Properties")]
         public bool? IsOnChecked
         {
-            get { return (bool)GetValue(IsCheckedProperty); }
-            set { SetValue(IsCheckedProperty, value); }
+            get { return (bool)GetValue(IsOnCheckedProperty); }
+            set { SetValue(IsOnCheckedProperty, value); }
         }
     }
 }
