@@ -151,7 +151,6 @@ namespace CalmeRix
                 var p = GetExistProcess();
                 if (p != null)
                 {
-                    var main = p.MainWindowHandle;
                     SendMessage(p.MainWindowHandle, MESSAGE_WINDOWSHOW, IntPtr.Zero, IntPtr.Zero);
                     SetForegroundWindow(p.MainWindowHandle);
                 }
@@ -197,15 +196,15 @@ namespace CalmeRix
 
         private void LoadLanguage()
         {
-            IntPtr hwnd = LoadLibraryEx("TosMUILang.dll", IntPtr.Zero, LOAD_LIBRARY_AS_DATAFILE);
-            if (hwnd == IntPtr.Zero)
+            IntPtr hLib = LoadLibraryEx("TosMUILang.dll", IntPtr.Zero, LOAD_LIBRARY_AS_DATAFILE);
+            if (hLib == IntPtr.Zero)
                 return;
 
             byte[] langByte = new byte[100];
-            LoadString(hwnd, 101, langByte, 100);
+            LoadString(hLib, 101, langByte, 100);
             string currentLang = Encoding.ASCII.GetString(langByte.Where(u => u != 0).ToArray());
 
-            string langStr = "Resource\\Lang\\" + currentLang.ToString() + ".xaml";
+            string langStr = "Resource\\Lang\\" + currentLang + ".xaml";
 
             ResourceDictionary dic = null;
 
